@@ -163,19 +163,19 @@ namespace KBiTipsoBD
         }
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] aDada;
-            // Any value other than DBNull must already be an object[]. Anything else throws
-            // InvalidCastException, which is reported as a COMException with its type name.
-            if (!(Data is DBNull))
-                aDada = (object[])Data;
-            else
-            {
-                // DBNull is sent as { "" } because the contract requires an array.
-                aDada = new object[1];
-                aDada[0] = "";
-            }
+            object[] aDada = null;
             try
             {
+                // Any value other than DBNull must already be an object[]. Anything else throws
+                // InvalidCastException, which is reported as a COMException with its type name.
+                if (!(Data is DBNull))
+                    aDada = (object[])Data;
+                else
+                {
+                    // DBNull is sent as { "" } because the contract requires an array.
+                    aDada = new object[1];
+                    aDada[0] = "";
+                }
                 return com.AS_DataRequest(ProviderName, aDada);
             }
             catch (FaultException ex)
@@ -340,17 +340,17 @@ namespace KBiTipsoBD
         public int Generic(object pDataIN, out object pDataOUT)
         {
             object[] aDataIN;
-            // DBNull is sent as { "" }. Any other non-array input fails the cast and surfaces as a
-            // COMException.
-            if (pDataIN is DBNull)
-            {
-                aDataIN = new object[1];
-                aDataIN[0] = "";
-            }
-            else
-                aDataIN = (object[])pDataIN;
             try
             {
+                // DBNull is sent as { "" }. Any other non-array input fails the cast and surfaces as a
+                // COMException.
+                if (pDataIN is DBNull)
+                {
+                    aDataIN = new object[1];
+                    aDataIN[0] = "";
+                }
+                else
+                    aDataIN = (object[])pDataIN;
                 object[] aDataOUT;
                 int Resultado = com.Generic(aDataIN, out aDataOUT);
                 pDataOUT = aDataOUT;
