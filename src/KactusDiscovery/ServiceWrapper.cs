@@ -14,6 +14,7 @@ namespace KactusDiscovery
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                                                 new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            KnownTypesSerializerBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
     }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using KBiTipsoBD.ServiceReference;
+using KactusDiscovery;
 
 namespace AppServer
 {
@@ -19,8 +20,8 @@ namespace AppServer
         public static ServiceHost Start(int port)
         {
             var host = new ServiceHost(typeof(Server));
-            host.AddServiceEndpoint(typeof(IKBiTipsoWCF), new NetTcpBinding(SecurityMode.None),
-                                    "net.tcp://localhost:" + port + "/KBiTipso");
+            KnownTypesSerializerBehavior.Apply(host.AddServiceEndpoint(typeof(IKBiTipsoWCF), new NetTcpBinding(SecurityMode.None),
+                                                                       "net.tcp://localhost:" + port + "/KBiTipso"));
             host.Open();
             return host;
         }
