@@ -97,11 +97,10 @@ namespace KBiTipsoBD
             }
             catch (TimeoutException ex)
             {
+                // The server may have applied the delta before its answer was lost, so the session
+                // is renewed but the delta is not sent again.
                 InicializaServer();
-                object Resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Resultado == null)
-                    return DBNull.Value;
-                return Resultado;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -496,7 +495,7 @@ namespace KBiTipsoBD
         }
         /// <summary>
         /// This is the only call outside the AppServer set that reconnects and retries once, on
-        /// both communication failures and timeouts.
+        /// communication failures. On a timeout it reconnects and reports the timeout.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -526,12 +525,10 @@ namespace KBiTipsoBD
             }
             catch (TimeoutException ex)
             {
-
+                // The server may have run the statement before its answer was lost, so the session
+                // is renewed but the statement is not sent again.
                 InicializaServer();
-                aDataIN = (object[])pDataIN;
-                Resultado = com.EjecutarSQL(aDataIN, out aDataOUT, out pStError);
-                pDataOUT = aDataOUT;
-                return Resultado;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KBiTipsoBD;
 using Xunit;
 
@@ -18,7 +20,23 @@ public class KBiTipsoTests : IDisposable
     readonly int port;
     ServiceHost host;
     readonly KBiTipso client = new KBiTipso();
-    readonly StringWriter log = new StringWriter();
+    readonly Log log = new Log();
+
+    /// <summary>Holds the server's printed calls; the call named in Late is held up after printing.</summary>
+    class Log : StringWriter
+    {
+        public string Late;
+
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            if (Late != null && value.StartsWith(Late))
+            {
+                Late = null;
+                Thread.Sleep(2000);
+            }
+        }
+    }
 
     public KBiTipsoTests()
     {
@@ -56,6 +74,22 @@ public class KBiTipsoTests : IDisposable
         host = AppServer.Server.Start(port);
     }
 
+    /// <summary>
+    /// The server runs the next call named operation, but the client stops waiting for its answer
+    /// before it comes.
+    /// </summary>
+    void AnswerLate(string operation)
+    {
+        log.Late = operation;
+        var channel = (IContextChannel)typeof(KBiTipso).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+        channel.OperationTimeout = TimeSpan.FromMilliseconds(500);
+    }
+
+    void AssertReceivedOnce(string call)
+    {
+        Assert.Equal(log.ToString().IndexOf(call), log.ToString().LastIndexOf(call));
+    }
+
     [Fact]
     public void ProgramLoginAnswersTheServersResult()
     {
@@ -91,6 +125,10 @@ public class KBiTipsoTests : IDisposable
         int errorCount = -1;
         Assert.Same(DBNull.Value, client.AS_ApplyUpdates("prov", new object[] { 1 }, 0, out errorCount, ref owner));
         Assert.Equal(0, errorCount);
+        AnswerLate("AS_ApplyUpdates");
+        Assert.Throws<COMException>(() => client.AS_ApplyUpdates("prov", new object[] { 2 }, 0, out errorCount, ref owner));
+        AssertReceivedOnce("AS_ApplyUpdates \"prov\" { 2 }");
+        Assert.Same(DBNull.Value, client.AS_ApplyUpdates("prov", new object[] { 3 }, 0, out errorCount, ref owner));
     }
 
     [Fact]
@@ -154,6 +192,10 @@ public class KBiTipsoTests : IDisposable
         Assert.Equal(1, client.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
         Assert.Equal(new object[] { "select 1" }, (object[])dataOut);
         Assert.Equal("", error);
+        AnswerLate("EjecutarSQL");
+        Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "update" }, out dataOut, out error));
+        AssertReceivedOnce("EjecutarSQL { \"update\" }");
+        Assert.Equal(1, client.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
     }
 
     [Fact]
@@ -187,16 +229,10 @@ public class KBiTipsoTests : IDisposable
     {
         Login();
         object dataOut;
-        string error;
         object param = 5, owner = "o";
         int count;
-        Assert.Equal(1, client.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-        DropSession();
-        Assert.Equal(1, client.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
         DropSession();
         Assert.Equal(new object[] { 5 }, (object[])client.AS_GetRecords("prov", -1, out count, 0, "", ref param, ref owner));
-        DropSession();
-        Assert.Same(DBNull.Value, client.AS_ApplyUpdates("prov", new object[] { 1 }, 0, out count, ref owner));
         DropSession();
         Assert.Throws<COMException>(() => client.AS_Execute("prov", "update", ref param, ref owner));
         Assert.Throws<COMException>(() => client.Generic(new object[] { 1 }, out dataOut));
