@@ -56,12 +56,15 @@ namespace KBiTipsoBD
         }
 
         /// <summary>
-        /// Each call replaces the channel and records the values that a later reconnect reuses.
+        /// Each call releases and replaces the channel and records the values that a later
+        /// reconnect reuses.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKBiTipsoWCF>(valueA, valueB).Channel;
         }
 
