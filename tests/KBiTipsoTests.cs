@@ -87,7 +87,9 @@ public class KBiTipsoTests : IDisposable
 
     void AssertReceivedOnce(string call)
     {
-        Assert.Equal(log.ToString().IndexOf(call), log.ToString().LastIndexOf(call));
+        string received = log.ToString();
+        Assert.Contains(call, received);
+        Assert.Equal(received.IndexOf(call), received.LastIndexOf(call));
     }
 
     [Fact]
