@@ -165,20 +165,20 @@ namespace KBiTipsoBD
         }
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] aDada = null;
+            object[] aData = null;
             try
             {
                 // Any value other than DBNull must already be an object[]. Anything else throws
                 // InvalidCastException, which is reported as a COMException with its type name.
                 if (!(Data is DBNull))
-                    aDada = (object[])Data;
+                    aData = (object[])Data;
                 else
                 {
                     // DBNull is sent as { "" } because the contract requires an array.
-                    aDada = new object[1];
-                    aDada[0] = "";
+                    aData = new object[1];
+                    aData[0] = "";
                 }
-                return com.AS_DataRequest(ProviderName, aDada);
+                return com.AS_DataRequest(ProviderName, aData);
             }
             catch (FaultException ex)
             {
@@ -187,7 +187,7 @@ namespace KBiTipsoBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, aDada);
+                return com.AS_DataRequest(ProviderName, aData);
             }
             catch (TimeoutException ex)
             {
