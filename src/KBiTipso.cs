@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using KBiTipsoBD.ServiceReference;
 
 using KactusDiscovery;
