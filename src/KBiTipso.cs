@@ -451,8 +451,7 @@ namespace KBiTipsoBD
             try
             {
                 object[] aDataIN = (object[])pDataIN;
-                int Resultado = com.GenerarRMT(aDataIN);
-                return Resultado;
+                return com.GenerarRMT(aDataIN);
             }
             catch (FaultException ex)
             {
@@ -548,7 +547,7 @@ namespace KBiTipsoBD
             {
                 // A faulted WCF channel cannot be closed gracefully, because Close throws on it.
                 // Abort releases it instead.
-                if (((IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
                     ((IClientChannel)com).Abort();
                 }
