@@ -36,7 +36,7 @@ namespace KBiTipsoBD
         /// These are the endpoint arguments from Set_Appserver, kept so that a reconnect can
         /// rebuild the channel the same way.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_server, g_service;
         public KBiTipso()
         {
         }
@@ -47,7 +47,7 @@ namespace KBiTipsoBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // A login result of 1 counts as failure here. ProgramLogin returns 0 on communication
             // or timeout errors, so those pass this check silently.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -60,8 +60,8 @@ namespace KBiTipsoBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = valueA;
+            g_service = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKBiTipsoWCF>(valueA, valueB).Channel;
