@@ -29,7 +29,7 @@ namespace AppServer
         static void Main(string[] args)
         {
             ServiceHost host = Start(int.Parse(args[0]));
-            Console.WriteLine("Listening on net.tcp://localhost:" + args[0] + "/KBiTipso; press Enter to stop.");
+            Console.WriteLine("Listening on " + host.Description.Endpoints[0].Address + "; press Enter to stop.");
             Console.ReadLine();
             host.Close();
         }
